@@ -652,7 +652,7 @@ public class GameManager : MonoBehaviour
     }
     #endregion
 
-    public IEnumerator PassedTutorial(float _timeDelay)
+    public IEnumerator PassedTutorial(float _timeDelay = 0)
     {
         FirebaseAnalytics.LogEvent(ConstantKey.PASSED_TUT);
         yield return new WaitForSeconds(_timeDelay);

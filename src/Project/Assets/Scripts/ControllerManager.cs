@@ -337,7 +337,7 @@ public class ControllerManager : MonoBehaviour
                     OnClickQuit();
                 }
             }
-            else if (GameManager.instance.gameState == GameManager.GameState.GameOver && !GameManager.instance.isTutorial && !GameManager.instance.uiManager._isShowVideoPanel)
+            else if (GameManager.instance.gameState == GameManager.GameState.EndGame && !GameManager.instance.isTutorial && !GameManager.instance.uiManager._isShowVideoPanel)
             {
                 OnClick_GameOverRestart();
             }
