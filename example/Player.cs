@@ -34,10 +34,11 @@ public static class Player
         GameManager _game = GameManager.instance;
         string[] _words = _line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (_words.Length == 0) return Show();
+        string _held = string.Empty;
         switch (_words[0])
         {
             case "drag" when _words.Length == 4:
-                Drag(int.Parse(_words[1]), int.Parse(_words[2]), int.Parse(_words[3]));
+                _held = Drag(int.Parse(_words[1]), int.Parse(_words[2]), int.Parse(_words[3]));
                 break;
             case "tap" when _words.Length >= 2 && buttons.ContainsKey(_words[1]):
                 buttons[_words[1]](_game, _words.Length > 2 ? _words[2] : "0");
@@ -57,7 +58,7 @@ public static class Player
                 return usage + "\n";
         }
         Host.Run(1);
-        return Show();
+        return _held + Show();
     }
 
     static Vector3 pointer;
@@ -72,11 +73,11 @@ public static class Player
         Input.mousePosition = new Vector3(Screen.width / 2f + _offset.x / _unit, Screen.height / 2f + _offset.y / _unit, 0);
     }
 
-    // Press the dock slot, move the finger until the block's first element is over the cell, release.
-    public static void Drag(int _slot, int _column, int _row)
+    // Press the dock slot, move the finger until the block's first element is over the cell, release; returns the board as it is while held.
+    public static string Drag(int _slot, int _column, int _row)
     {
         GameManager _game = GameManager.instance;
-        if (_slot < 0 || _slot >= _game.spawnManager.GetBottomBlocksCount()) return;
+        if (_slot < 0 || _slot >= _game.spawnManager.GetBottomBlocksCount()) return string.Empty;
         Transform _block = _game.spawnManager.PickBlockWithId(_slot).transform;
         Vector3 _cell = _game.gridManager.GetLowestGridObj(Vector2Zero).transform.position + new Vector3(_column, _row, 0) * (1 + _game.gridManager.scaleCellSize);
         PointAt(_block.position);
@@ -90,32 +91,38 @@ public static class Player
             PointAt(pointer + new Vector3(_cell.x - _first.x, _cell.y - _first.y, 0));
         }
         Host.Run(0.5f);
+        string _held = "held over " + _column + "," + _row + ":\n" + Board();
         _game.controllerManager.OnEndTouch();
+        return _held;
     }
 
     static readonly Vector2 Vector2Zero = new Vector2(0, 0);
+
+    static string Board()
+    {
+        GameManager _game = GameManager.instance;
+        if (_game.gridManager.GetAllGrid() == null) return string.Empty;
+        StringBuilder _out = new StringBuilder();
+        for (int _row = 7; _row >= 0; _row--)
+        {
+            _out.Append(_row).Append(" |");
+            for (int _column = 0; _column < 8; _column++)
+            {
+                int _value = _game.gridManager.GetGridValue(_column, _row);
+                Transform _ghost = _game.gridManager.grid_Highest_Manager.gridTransforms[_column][_row];
+                string _mark = !_ghost.gameObject.activeSelf ? " " : _ghost.GetComponent<SpriteRenderer>().sprite == _game.spawnManager.recommendSprite ? "h" : "g";
+                _out.Append(' ').Append(_value > 0 ? _value.ToString() : ".").Append(_mark);
+            }
+            _out.Append('\n');
+        }
+        return _out.Append("    0  1  2  3  4  5  6  7   (g ghost, h hint)\n").ToString();
+    }
 
     public static string Show()
     {
         GameManager _game = GameManager.instance;
         UIManager _ui = _game.uiManager;
-        StringBuilder _out = new StringBuilder();
-        if (_game.gridManager.GetAllGrid() != null)
-        {
-            for (int _row = 7; _row >= 0; _row--)
-            {
-                _out.Append(_row).Append(" |");
-                for (int _column = 0; _column < 8; _column++)
-                {
-                    int _value = _game.gridManager.GetGridValue(_column, _row);
-                    Transform _ghost = _game.gridManager.grid_Highest_Manager.gridTransforms[_column][_row];
-                    string _mark = !_ghost.gameObject.activeSelf ? " " : _ghost.GetComponent<SpriteRenderer>().sprite == _game.spawnManager.recommendSprite ? "h" : "g";
-                    _out.Append(' ').Append(_value > 0 ? _value.ToString() : ".").Append(_mark);
-                }
-                _out.Append('\n');
-            }
-            _out.Append("    0  1  2  3  4  5  6  7   (g ghost, h hint)\n");
-        }
+        StringBuilder _out = new StringBuilder(Board());
         List<string> _slots = new List<string>();
         for (int _i = 0; _i < _game.spawnManager.GetBottomBlocksCount(); _i++)
         {

@@ -173,6 +173,7 @@ public class GameManager : MonoBehaviour
         defaults.Add(ConstantKey.SHARE_BODY, "Come to play Block Puzzle Jewel, My best score: |, Can you beat me? ");
 
         defaults.Add(ConstantKey.VIDEO_INTERVAL_TIME, "2");
+        defaults.Add(ConstantKey.RATE_POUP_INTERVAL_TIME, "300");
         string _blockRuleStr = ((TextAsset)Resources.Load("Configs/BlockConfig")).ToString();
         PlayerPrefs.SetString(ConstantKey.BLOCK_CONFIG, _blockRuleStr);
         defaults.Add(ConstantKey.BLOCK_CONFIG, _blockRuleStr);
@@ -576,6 +577,12 @@ public class GameManager : MonoBehaviour
         }
         if (gameState == GameState.EndGame && !gridManager.isClearEffect && !spawnManager.IsSpawning)
         {
+            if (admobManager.IsVideoRewardLoaded())
+            {
+                StartCoroutine(uiManager.ShowVideoPanel());
+                gameState = GameState.Start;
+                return;
+            }
             Debug.LogError("EndGame");
             uiManager.HideTopBar();
             StartCoroutine(gridManager.FadeColorEndGame());

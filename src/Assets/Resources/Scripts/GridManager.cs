@@ -153,7 +153,7 @@ public class GridManager : MonoBehaviour
         PlayerPrefs.SetString(ConstantKey.CURRENT_BOTTOM_BLOCK,"1,1,1");
         PlayerPrefs.Save();
         int _curPoint = GameManager.instance.scoreManager.Score;
-        StartCoroutine(GameManager.instance.ResetGame(0));
+        StartCoroutine(GameManager.instance.ResetGame(0, true));
        
         Debug.LogError("_curPoint: " + _curPoint);
         GameManager.instance.scoreManager.Score = _curPoint;
@@ -485,7 +485,7 @@ public class GridManager : MonoBehaviour
         {
             for (int i = 0; i < _columnCheckResult.Count; i++)
             {
-                if (_rowCheckResult.IndexOf(_columnCheckResult[i]) < 0)
+                if (!_rowCheckResult.Any(_cell => _cell[0] == _columnCheckResult[i][0] && _cell[1] == _columnCheckResult[i][1]))
                 {
                     _rowCheckResult.Add(_columnCheckResult[i]);
                 }
