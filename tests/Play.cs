@@ -11,10 +11,11 @@ static class Play
     public static GameManager game => GameManager.instance;
 
     // A saved game: rows from 7 down to 0, '.' an empty cell or a sprite id; the dock's block ids and used slots.
-    public static GameManager Start(string _rows = null, string _dock = null, string _used = "", int _score = 0, string _prefsFile = null, bool _tutorialPassed = true)
+    public static GameManager Start(string _rows = null, string _dock = null, string _used = "", int _score = 0, string _prefsFile = null, bool _tutorialPassed = true, params (string key, int value)[] _prefs)
     {
         Host.Reset(_prefsFile);
         if (_tutorialPassed) PlayerPrefs.SetInt(ConstantKey.TUTORIAL_01_PASSED, 1);
+        foreach ((string _key, int _value) in _prefs) PlayerPrefs.SetInt(_key, _value);
         if (_rows != null)
         {
             string[] _lines = _rows.Split('/');
