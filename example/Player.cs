@@ -131,7 +131,7 @@ public static class Player
             _slots.Add(_i + ": " + (_block.activeSelf ? "block " + _bl.blockId + " " + string.Join(" ", _bl.localPosOfBlockElements.Select(_p => (int)_p.x + "|" + (int)_p.y)) : "used"));
         }
         _out.Append("dock  ").Append(string.Join("   ", _slots)).Append('\n');
-        _out.Append("score ").Append(_ui.score.text).Append("   best ").Append(_ui.hightScoreOnTop.text).Append("   state ").Append(_game.gameState).Append('\n');
+        _out.Append("score ").Append(_ui.score.text).Append("   best ").Append(_ui.hightScoreOnTop.text).Append("   state ").Append(_game.gameState).Append("   ").Append(_ui.musicButton.GetComponent<UnityEngine.UI.Image>().sprite.name).Append('\n');
         List<string> _panels = new List<string>();
         if (_ui.handTut.gameObject.activeSelf) _panels.Add("tutorial hand");
         if (_game.controllerManager.isPauseClicked) _panels.Add("pause");
