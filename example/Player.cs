@@ -79,7 +79,7 @@ public static class Player
         GameManager _game = GameManager.instance;
         if (_slot < 0 || _slot >= _game.spawnManager.GetBottomBlocksCount()) return string.Empty;
         Transform _block = _game.spawnManager.PickBlockWithId(_slot).transform;
-        Vector3 _cell = _game.gridManager.GetLowestGridObj(Vector2Zero).transform.position + new Vector3(_column, _row, 0) * (1 + _game.gridManager.scaleCellSize);
+        Vector3 _cell = _game.gridManager.GetLowestGridObj(new Vector2(0, 0)).transform.position + new Vector3(_column, _row, 0) * (1 + _game.gridManager.scaleCellSize);
         PointAt(_block.position);
         _game.controllerManager.OnBeginTouch_Select_Block(_slot);
         Host.Run(0.1f);
@@ -95,8 +95,6 @@ public static class Player
         _game.controllerManager.OnEndTouch();
         return _held;
     }
-
-    static readonly Vector2 Vector2Zero = new Vector2(0, 0);
 
     static string Board()
     {
