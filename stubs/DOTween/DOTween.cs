@@ -152,10 +152,7 @@ namespace DG.Tweening
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration) =>
             To(target, duration, () => { float _from = target.color.a; return _t => target.color.a = Lerp(_from, endValue, _t); });
 
-        public static Tweener DOFade(this Image target, float endValue, float duration) =>
-            To(target, duration, () => { float _from = target.color.a; return _t => target.color.a = Lerp(_from, endValue, _t); });
-
-        public static Tweener DOFade(this Text target, float endValue, float duration) =>
+        public static Tweener DOFade(this Graphic target, float endValue, float duration) =>
             To(target, duration, () => { float _from = target.color.a; return _t => target.color.a = Lerp(_from, endValue, _t); });
 
         public static Tweener DOFillAmount(this Image target, float endValue, float duration) =>

@@ -72,16 +72,19 @@ namespace UnityEngine.Audio
 
 namespace UnityEngine.UI
 {
-    public class Text : Behaviour
+    public class Graphic : Behaviour
     {
-        public string text = string.Empty;
         public Color color = Color.white;
     }
 
-    public class Image : Behaviour
+    public class Text : Graphic
+    {
+        public string text = string.Empty;
+    }
+
+    public class Image : Graphic
     {
         public Sprite sprite;
-        public Color color = Color.white;
         public float fillAmount = 1;
     }
 }
