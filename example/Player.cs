@@ -37,10 +37,10 @@ public static class Player
         string _held = string.Empty;
         switch (_words[0])
         {
-            case "drag" when _words.Length == 4:
+            case "drag" when _words.Length == 4 && _words.Skip(1).All(_w => int.TryParse(_w, out _)):
                 _held = Drag(int.Parse(_words[1]), int.Parse(_words[2]), int.Parse(_words[3]));
                 break;
-            case "tap" when _words.Length >= 2 && buttons.ContainsKey(_words[1]):
+            case "tap" when _words.Length >= 2 && buttons.ContainsKey(_words[1]) && (_words.Length == 2 || int.TryParse(_words[2], out _)):
                 buttons[_words[1]](_game, _words.Length > 2 ? _words[2] : "0");
                 break;
             case "escape":
@@ -51,8 +51,8 @@ public static class Player
                 Host.Frame();
                 Host.SendFocus(true);
                 break;
-            case "wait" when _words.Length == 2:
-                Host.Run(float.Parse(_words[1], CultureInfo.InvariantCulture));
+            case "wait" when _words.Length == 2 && float.TryParse(_words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float _seconds):
+                Host.Run(_seconds);
                 break;
             default:
                 return usage + "\n";

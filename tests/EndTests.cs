@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -62,7 +61,7 @@ public class EndTests
     public void AfterANewBestAndLongPlayTheGameOverSaysNewBestScoreAndAsksForARating()
     {
         GameManager _game = Play.Start(Play.Checker, "1,11,11", "", 0, null, true, (ConstantKey.CURRENT_VIDEO_INTERVAL_TIME, 0));
-        Assert.True(SpinWait.SpinUntil(() => PlayerPrefs.GetInt(ConstantKey.RATE_POUP_INTERVAL_TIME) == 300, 5000));
+        Assert.True(Play.Until(() => PlayerPrefs.GetInt(ConstantKey.RATE_POUP_INTERVAL_TIME) == 300));
         PlayerPrefs.SetInt(ConstantKey.RATE_POUP_INTERVAL_TIME, 2);
         Player.Do("wait 2");
 
@@ -142,7 +141,7 @@ public class EndTests
     }
 
     [Fact]
-    public void TheVideoIsOfferedOnlyEveryVideoIntervalGames()
+    public void TheVideoIsOfferedOnlyEveryVideoIntervalGamesAndAskedForAgainAfterAFailedLoad()
     {
         GameManager _game = Play.Start();
         PlayerPrefs.SetInt(ConstantKey.CURRENT_VIDEO_INTERVAL_TIME, 1);
@@ -151,7 +150,11 @@ public class EndTests
         Player.Do("tap restart");
         Assert.True(_game.admobManager.IsVideoRewardLoaded());
 
+        GoogleMobileAds.Api.Ad.failingLoads = 1;
         _game.admobManager.ShowVideoReward();
         Assert.False(_game.admobManager.IsVideoRewardLoaded());
+
+        PlayerPrefs.SetInt(ConstantKey.CURRENT_VIDEO_INTERVAL_TIME, 2);
+        Assert.True(_game.admobManager.IsVideoRewardLoaded());
     }
 }

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -66,7 +65,7 @@ public class MenuTests
     public void RatePopupStarsSaveTheRatingAndOpenTheStoreWhileZeroOrNotNowJustClose(string _answer, bool _opensStore)
     {
         GameManager _game = Play.Start();
-        Assert.True(SpinWait.SpinUntil(() => PlayerPrefs.GetString(ConstantKey.APP_URL) != string.Empty, 5000));
+        Assert.True(Play.Until(() => PlayerPrefs.GetString(ConstantKey.APP_URL) != string.Empty));
         _game.uiManager.ShowRatePopup();
         Assert.Contains("rate popup", Player.Do("wait 1"));
 
@@ -78,16 +77,16 @@ public class MenuTests
     }
 
     [Fact]
-    public void ShareSendsAnIntentWithTheBestScoreAndTheAppAddress()
+    public void ShareSendsAnIntentWithTheBestScoreAndTheAppAddressInItsText()
     {
         Play.Start(null, null, "", 0, null, true, (ConstantKey.HIGH_SCORE, 321));
-        Assert.True(SpinWait.SpinUntil(() => PlayerPrefs.GetString(ConstantKey.SHARE_BODY) != string.Empty, 5000));
+        Assert.True(Play.Until(() => PlayerPrefs.GetString(ConstantKey.SHARE_BODY) != string.Empty));
 
         string _shown = Player.Do("tap share");
 
         Assert.Contains("host: startActivity android.content.Intent [setAction=android.content.Intent.ACTION_SEND] [setType=text/plain]", _shown);
         Assert.Contains("[android.content.Intent.EXTRA_SUBJECT=Come to play Block Puzzle Jewel, My best score: 321, Can you beat me? ]", _shown);
-        Assert.Contains("[android.content.Intent.EXTRA_TEXT=https://play.google.com/store/apps/details?id=com.ralveza.blockpuzzle.jewels.crush]", _shown);
+        Assert.Contains("[android.content.Intent.EXTRA_TEXT=Come to play Block Puzzle Jewel, My best score: 321, Can you beat me? https://play.google.com/store/apps/details?id=com.ralveza.blockpuzzle.jewels.crush]", _shown);
     }
 
     [Fact]
@@ -134,7 +133,7 @@ public class MenuTests
     {
         Play.Start();
 
-        Assert.True(SpinWait.SpinUntil(() => PlayerPrefs.GetInt(ConstantKey.RATE_POUP_INTERVAL_TIME) == 300, 5000));
+        Assert.True(Play.Until(() => PlayerPrefs.GetInt(ConstantKey.RATE_POUP_INTERVAL_TIME) == 300));
         Assert.Equal(2, PlayerPrefs.GetInt(ConstantKey.VIDEO_INTERVAL_TIME));
         Assert.StartsWith("https://play.google.com/", PlayerPrefs.GetString(ConstantKey.APP_URL));
         Assert.Equal("Let's play Block Puzzle Jewel amazing game", PlayerPrefs.GetString(ConstantKey.SHARE_SUBJECT));

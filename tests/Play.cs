@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -28,6 +30,9 @@ static class Play
         Host.Run(3);
         return game;
     }
+
+    // Runs frames until the condition holds (what other threads hand to the game reaches it in a frame), for five seconds at most.
+    public static bool Until(Func<bool> _condition) => SpinWait.SpinUntil(() => { Host.Frame(); return _condition(); }, 5000);
 
     static string Cell(char _c) => _c == '.' ? "0" : _c.ToString();
 

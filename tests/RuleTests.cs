@@ -38,6 +38,14 @@ public class RuleTests
     }
 
     [Fact]
+    public void BestFitTriesEveryTurnOfARotatableBlock()
+    {
+        GameManager _game = Play.Start("11111111/11111111/111..111/111.1111/11111111/11111111/11111111/11111111", "1,1,1");
+
+        Assert.Equal(12, _game.spawnManager.FindBestFitBlock());
+    }
+
+    [Fact]
     public void RuleFilterGivesAConfiguredBlockForEverySlotAtEverySpawnCountAndLoopsBack()
     {
         Host.Reset();

@@ -76,7 +76,7 @@ public class SoundManager : MonoBehaviour
         if (musicStatus == 1)
         {
             myAudioMixer.SetFloat("MasterVolume", 10);
-			soundBgSource.Play();
+			if (!soundBgSource.isPlaying) soundBgSource.Play();
         }
         else
         {

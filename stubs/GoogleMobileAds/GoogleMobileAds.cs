@@ -1,4 +1,4 @@
-// Stand-in for AdMob (GoogleMobileAds.Api): every ad loads at once; a shown ad is blank, reported to the host, and closes at once.
+// Stand-in for AdMob (GoogleMobileAds.Api): every ad loads at once (or fails to, where a test asks); a shown ad is blank, reported to the host, and closes at once.
 using System;
 using UnityEngine;
 
@@ -41,6 +41,9 @@ namespace GoogleMobileAds.Api
     public abstract class Ad
     {
         protected bool loaded;
+
+        // Loads that are to fail, as when no ad is to be had: a test's own call sets it.
+        public static int failingLoads;
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdOpening;
@@ -49,6 +52,12 @@ namespace GoogleMobileAds.Api
 
         protected void Load()
         {
+            if (failingLoads > 0)
+            {
+                failingLoads--;
+                OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+                return;
+            }
             loaded = true;
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
@@ -94,7 +103,7 @@ namespace GoogleMobileAds.Api
 
         static RewardBasedVideoAd()
         {
-            Host.resets.Add(() => instance = null);
+            Host.resets.Add(() => { instance = null; failingLoads = 0; });
         }
 
         public static RewardBasedVideoAd Instance => instance ??= new RewardBasedVideoAd();

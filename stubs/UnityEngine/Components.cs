@@ -36,8 +36,20 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1;
-        public void Play() => Debug.Log("[audio] " + name + " plays " + clip?.name);
-        public void Stop() => Debug.Log("[audio] " + name + " stops");
+        public bool isPlaying { get; private set; }
+
+        public void Play()
+        {
+            isPlaying = true;
+            Debug.Log("[audio] " + name + " plays " + clip?.name);
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+            Debug.Log("[audio] " + name + " stops");
+        }
+
         public void PlayOneShot(AudioClip clip) => Debug.Log("[audio] " + name + " plays once " + clip?.name);
     }
 

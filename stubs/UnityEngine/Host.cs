@@ -1,9 +1,11 @@
-// Stand-in for the Unity engine's player loop: the host's side runs frames, sends focus and key presses, and resets the engine between runs.
+// Stand-in for the Unity engine's player loop (with the main thread's SynchronizationContext): the host's side runs frames, sends focus and key presses, and resets the engine between runs.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -18,6 +20,10 @@ namespace UnityEngine
         static float fixedTime;
         internal static float time;
         internal static int frame;
+
+        // The engine's main thread (the one that resets and runs it) and its SynchronizationContext: work posted to it runs in a frame, after Update.
+        internal static Thread mainThread;
+        static MainThreadContext context = new MainThreadContext();
 
         // What the program hands to the device outside the game: addresses opened, intents, ads and store screens shown.
         public static readonly List<string> reports = new List<string>();
@@ -35,6 +41,8 @@ namespace UnityEngine
             quitRequested = false;
             time = fixedTime = 0;
             frame = 0;
+            mainThread = Thread.CurrentThread;
+            context = new MainThreadContext();
             Random.generator = new System.Random(_seed);
             PlayerPrefs.Load(_prefsFile);
             foreach (Action _reset in resets) _reset();
@@ -54,15 +62,31 @@ namespace UnityEngine
         {
             frame++;
             time += frameTime;
+            SynchronizationContext _previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
             Broadcast("Start");
             for (; fixedTime + Time.fixedDeltaTime <= time; fixedTime += Time.fixedDeltaTime) Broadcast("FixedUpdate");
             Broadcast("Update");
+            context.RunPosted();
             foreach (Coroutine _coroutine in coroutines.ToArray())
             {
                 if (!_coroutine.done && _coroutine.lastFrame != frame && IsReady(_coroutine)) Advance(_coroutine);
             }
             coroutines.RemoveAll(_c => _c.done);
             keysDown.Clear();
+            SynchronizationContext.SetSynchronizationContext(_previous);
+        }
+
+        class MainThreadContext : SynchronizationContext
+        {
+            readonly ConcurrentQueue<(SendOrPostCallback, object)> posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+
+            public override void Post(SendOrPostCallback d, object state) => posted.Enqueue((d, state));
+
+            internal void RunPosted()
+            {
+                while (posted.TryDequeue(out (SendOrPostCallback callback, object state) _work)) _work.callback(_work.state);
+            }
         }
 
         static void Broadcast(string _message, params object[] _args)

@@ -4,54 +4,59 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Threading;
 
 namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        static readonly object gate = new object();
         static Dictionary<string, object> values = new Dictionary<string, object>();
         static string file;
 
         // The prefs of a run: read from the file that the last Save wrote, or none.
         internal static void Load(string _file)
         {
-            lock (gate)
-            {
-                file = _file;
-                values = new Dictionary<string, object>();
-                if (_file == null || !File.Exists(_file)) return;
-                foreach (KeyValuePair<string, JsonElement> _pair in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(_file)))
-                    values[_pair.Key] = _pair.Value.ValueKind == JsonValueKind.Number ? _pair.Value.GetInt32() : _pair.Value.GetString();
-            }
+            file = _file;
+            values = new Dictionary<string, object>();
+            if (_file == null || !File.Exists(_file)) return;
+            foreach (KeyValuePair<string, JsonElement> _pair in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(_file)))
+                values[_pair.Key] = _pair.Value.ValueKind == JsonValueKind.Number ? _pair.Value.GetInt32() : _pair.Value.GetString();
+        }
+
+        // As in the engine, the prefs may be used from the main thread only.
+        static void OnMainThread(string _method)
+        {
+            if (Thread.CurrentThread != Host.mainThread) throw new InvalidOperationException(_method + " can only be called from the main thread.");
         }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
-            lock (gate) return values.TryGetValue(key, out object _value) && _value is int _int ? _int : defaultValue;
+            OnMainThread("GetInt");
+            return values.TryGetValue(key, out object _value) && _value is int _int ? _int : defaultValue;
         }
 
         public static string GetString(string key, string defaultValue = "")
         {
-            lock (gate) return values.TryGetValue(key, out object _value) && _value is string _text ? _text : defaultValue;
+            OnMainThread("GetString");
+            return values.TryGetValue(key, out object _value) && _value is string _text ? _text : defaultValue;
         }
 
         public static void SetInt(string key, int value)
         {
-            lock (gate) values[key] = value;
+            OnMainThread("SetInt");
+            values[key] = value;
         }
 
         public static void SetString(string key, string value)
         {
-            lock (gate) values[key] = value;
+            OnMainThread("SetString");
+            values[key] = value;
         }
 
         public static void Save()
         {
-            lock (gate)
-            {
-                if (file != null) File.WriteAllText(file, JsonSerializer.Serialize(values, new JsonSerializerOptions { WriteIndented = true }));
-            }
+            OnMainThread("Save");
+            if (file != null) File.WriteAllText(file, JsonSerializer.Serialize(values, new JsonSerializerOptions { WriteIndented = true }));
         }
     }
 

@@ -37,7 +37,7 @@ public class GameManager : MonoBehaviour
     #region CAMERA
     [Space(20)]
     public Camera mainCam;
-    float _cameraSize = 36 * ((float)Screen.width / (float)Screen.height) * 0.5f;
+    float _cameraSize;
     #endregion
 
 
@@ -91,6 +91,7 @@ public class GameManager : MonoBehaviour
         PlayerPrefs.Save();
         float _deltaSizeCam = (float)Screen.width / (float)Screen.height;
         Debug.LogError("_deltaSizeCam: " + _deltaSizeCam);
+        _cameraSize = 36 * _deltaSizeCam * 0.5f;
         if (_deltaSizeCam < 0.47)
         {
             _cameraSize = 52 * _deltaSizeCam * 0.5f;
@@ -156,14 +157,14 @@ public class GameManager : MonoBehaviour
             {
                 Debug.LogError(System.String.Format("Could not resolve all Firebase dependencies: {0}", dependencyStatus));
             }
-        });
+        }, TaskScheduler.FromCurrentSynchronizationContext());
     }
     public void FetchData()
     {
         Debug.Log("Fetching data...");
         System.Threading.Tasks.Task fetchTask = FirebaseRemoteConfig.FetchAsync(
             TimeSpan.Zero);
-        fetchTask.ContinueWith(FetchComplete);
+        fetchTask.ContinueWith(FetchComplete, TaskScheduler.FromCurrentSynchronizationContext());
     }
     void InitConfig()
     {

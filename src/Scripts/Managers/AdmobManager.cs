@@ -58,7 +58,11 @@ public class AdmobManager : MonoBehaviour
 
     private void RequestRewardBasedVideo()
     {
+#if UNITY_IOS
+        string adUnitId = ios_rewardedVideoId;
+#else
         string adUnitId = android_rewardedVideoId;
+#endif
 
         // Create an empty ad request.
         AdRequest request = new AdRequest.Builder().Build();
@@ -121,6 +125,11 @@ public class AdmobManager : MonoBehaviour
         {
             return false;
         }
+        if (!this.rewardBasedVideo.IsLoaded())
+        {
+            //A failed load is asked for again when the video is next due
+            this.RequestRewardBasedVideo();
+        }
         return this.rewardBasedVideo.IsLoaded();
     }
 
@@ -138,7 +147,11 @@ public class AdmobManager : MonoBehaviour
     //Banner
     private void RequestBanner()
     {
+#if UNITY_IOS
+        string adUnitId = ios_bannerId;
+#else
         string adUnitId = android_bannerId;
+#endif
 
         if (this.bannerView != null)
         {
@@ -208,7 +221,11 @@ public class AdmobManager : MonoBehaviour
     //FULL_SCREEN
     private void RequestInterstitial()
     {
+#if UNITY_IOS
+        string adUnitId = ios_InterstitialId;
+#else
         string adUnitId = android_InterstitialId;
+#endif
         // Create an interstitial.
         this.interstitial = new InterstitialAd(adUnitId);
 

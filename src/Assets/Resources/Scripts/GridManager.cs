@@ -760,11 +760,11 @@ public class GridManager : MonoBehaviour
                         }
                     }
                 }
+            }
 
-                if (_isCheckRotate)
-                {
-                    _bl.RotateBlock(false);
-                }
+            if (_isCheckRotate)
+            {
+                _bl.RotateBlock(false);
             }
         }
         

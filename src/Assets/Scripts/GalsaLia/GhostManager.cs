@@ -78,6 +78,7 @@ public class GhostManager : MonoBehaviour
                 }
                 else if (_canClearCellPosArr.IndexOf(new Vector2((float)i, (float)j)) != -1 && _isCheckGrid)
                 {
+                    _tr.GetComponent<SpriteRenderer>().DOKill(false);
                     _tr.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
                     _tr.GetComponent<SpriteRenderer>().sprite = _sprite;
                     if (!_tr.gameObject.activeSelf)
