@@ -19,7 +19,7 @@ public class GhostManager : MonoBehaviour
             for (int j = 0; j < gridTransforms[i].Length; j++)
             {
                 Transform _tr = gridTransforms[i][j];
-                if (_posArray.IndexOf(new Vector2((float)i, (float)j)) != -1)
+                if (_posArray.IndexOf(new Vector2(i, j)) != -1)
                 {
                     _tr.GetComponent<SpriteRenderer>().DOKill(false);
                     _tr.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0.2f);
@@ -29,7 +29,7 @@ public class GhostManager : MonoBehaviour
                         _tr.gameObject.SetActive(true);
                     }
                 }
-                else if (_canClearCellPosArr.IndexOf(new Vector2((float)i, (float)j)) != -1 && _isCheckGrid)
+                else if (_canClearCellPosArr.IndexOf(new Vector2(i, j)) != -1 && _isCheckGrid)
                 {
                     _tr.GetComponent<SpriteRenderer>().DOKill(false);
                     _tr.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
@@ -65,7 +65,7 @@ public class GhostManager : MonoBehaviour
             for (int j = 0; j < gridTransforms[i].Length; j++)
             {
                 Transform _tr = gridTransforms[i][j];
-                if (_posArray.IndexOf(new Vector2((float)i, (float)j)) != -1)
+                if (_posArray.IndexOf(new Vector2(i, j)) != -1)
                 {
                     _tr.GetComponent<SpriteRenderer>().DOKill(false);
                     _tr.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
@@ -76,7 +76,7 @@ public class GhostManager : MonoBehaviour
                         _tr.gameObject.SetActive(true);
                     }
                 }
-                else if (_canClearCellPosArr.IndexOf(new Vector2((float)i, (float)j)) != -1 && _isCheckGrid)
+                else if (_canClearCellPosArr.IndexOf(new Vector2(i, j)) != -1 && _isCheckGrid)
                 {
                     _tr.GetComponent<SpriteRenderer>().DOKill(false);
                     _tr.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);

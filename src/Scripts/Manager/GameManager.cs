@@ -129,7 +129,7 @@ public class GameManager : MonoBehaviour
     void InitGame()
     {
         //Analystic play_num
-        PlayerPrefs.SetInt(ConstantKey.num_play_Analystic, PlayerPrefs.GetInt(ConstantKey.num_play_Analystic, (int)0) + 1);
+        PlayerPrefs.SetInt(ConstantKey.num_play_Analystic, PlayerPrefs.GetInt(ConstantKey.num_play_Analystic, 0) + 1);
         PlayerPrefs.Save();
 
         scoreManager.isHadHighScore = false;
@@ -593,7 +593,7 @@ public class GameManager : MonoBehaviour
             {
                 FirebaseAnalytics.LogEvent(ConstantKey.high_score_Analystic,
                     new Parameter(ConstantKey.high_score_Analystic, scoreManager.High_Score.ToString()),
-                    new Parameter(ConstantKey.num_play_Analystic, PlayerPrefs.GetInt(ConstantKey.num_play_Analystic, (int)0).ToString()),
+                    new Parameter(ConstantKey.num_play_Analystic, PlayerPrefs.GetInt(ConstantKey.num_play_Analystic, 0).ToString()),
                     new Parameter("blocks", controllerManager.countBlockDrop.ToString()));
             }
             //Leaderboard
@@ -602,7 +602,7 @@ public class GameManager : MonoBehaviour
             //Analystic play_info
             FirebaseAnalytics.LogEvent("play_info",
                 new Parameter(ConstantKey.score_Analystic, scoreManager.Score),
-                new Parameter(ConstantKey.num_play_Analystic, PlayerPrefs.GetInt(ConstantKey.num_play_Analystic, (int)0)),
+                new Parameter(ConstantKey.num_play_Analystic, PlayerPrefs.GetInt(ConstantKey.num_play_Analystic, 0)),
                 new Parameter(ConstantKey.time_play_Analystic, _gameTime),
                 new Parameter("blocks", controllerManager.countBlockDrop),
                 new Parameter(ConstantKey.spawn_num_Analystic, spawnManager.spawnCount));
@@ -620,7 +620,7 @@ public class GameManager : MonoBehaviour
         {
             FirebaseAnalytics.LogEvent(ConstantKey.high_score_Analystic,
                 new Parameter(ConstantKey.high_score_Analystic, scoreManager.High_Score.ToString()),
-                new Parameter(ConstantKey.num_play_Analystic, PlayerPrefs.GetInt(ConstantKey.num_play_Analystic, (int)0).ToString()),
+                new Parameter(ConstantKey.num_play_Analystic, PlayerPrefs.GetInt(ConstantKey.num_play_Analystic, 0).ToString()),
                 new Parameter("blocks", controllerManager.countBlockDrop.ToString()));
         }
         //Leaderboard
@@ -628,7 +628,7 @@ public class GameManager : MonoBehaviour
         //Analystic play_info
         FirebaseAnalytics.LogEvent("play_info",
             new Parameter(ConstantKey.score_Analystic, scoreManager.Score.ToString()),
-            new Parameter(ConstantKey.num_play_Analystic, PlayerPrefs.GetInt(ConstantKey.num_play_Analystic, (int)0).ToString()),
+            new Parameter(ConstantKey.num_play_Analystic, PlayerPrefs.GetInt(ConstantKey.num_play_Analystic, 0).ToString()),
             new Parameter(ConstantKey.time_play_Analystic, _gameTime.ToString()),
             new Parameter("blocks", controllerManager.countBlockDrop.ToString()),
             new Parameter(ConstantKey.spawn_num_Analystic, spawnManager.spawnCount.ToString()));
