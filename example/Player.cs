@@ -101,10 +101,10 @@ public static class Player
         GameManager _game = GameManager.instance;
         if (_game.gridManager.GetAllGrid() == null) return string.Empty;
         StringBuilder _out = new StringBuilder();
-        for (int _row = 7; _row >= 0; _row--)
+        for (int _row = _game.gridManager.row - 1; _row >= 0; _row--)
         {
             _out.Append(_row).Append(" |");
-            for (int _column = 0; _column < 8; _column++)
+            for (int _column = 0; _column < _game.gridManager.column; _column++)
             {
                 int _value = _game.gridManager.GetGridValue(_column, _row);
                 Transform _ghost = _game.gridManager.grid_Highest_Manager.gridTransforms[_column][_row];

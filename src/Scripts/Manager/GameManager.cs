@@ -362,10 +362,10 @@ public class GameManager : MonoBehaviour
     public void BlockOnRightPos(List<Vector2> _posArray, int _spriteId, bool _isCheckGrid = false)
     {
 
-        int[][] _gridTempRects = new int[8][];
+        int[][] _gridTempRects = new int[gridManager.column][];
         for (int _col = 0; _col < gridManager.column; _col++)
         {
-            _gridTempRects[_col] = new int[8];
+            _gridTempRects[_col] = new int[gridManager.row];
             for (int _row = 0; _row < gridManager.column; _row++)
             {
                 _gridTempRects[_col][_row] = gridManager.GetGridValue(_col, _row);
@@ -386,10 +386,10 @@ public class GameManager : MonoBehaviour
     public void BlockOnRightPos(List<Vector2> _posArray, Sprite _sprite, bool _isCheckGrid = false, float _alphaIndex = 0)
     {
 
-        int[][] _gridTempRects = new int[8][];
+        int[][] _gridTempRects = new int[gridManager.column][];
         for (int _col = 0; _col < gridManager.column; _col++)
         {
-            _gridTempRects[_col] = new int[8];
+            _gridTempRects[_col] = new int[gridManager.row];
             for (int _row = 0; _row < gridManager.column; _row++)
             {
                 _gridTempRects[_col][_row] = gridManager.GetGridValue(_col, _row);

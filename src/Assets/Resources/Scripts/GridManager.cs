@@ -246,7 +246,7 @@ public class GridManager : MonoBehaviour
         {
             grid_Mid_LayerArray[_column][_row].GetComponent<SpriteRenderer>().color = new Color(1,1,1,0);
             grid_Mid_LayerArray[_column][_row].transform.localScale = Vector3.one;
-            grid_Mid_LayerArray[_column][_row].GetComponent<SpriteRenderer>().DOFade(1,.5f).SetDelay(0.05f * ((8-_column) + (8-_row)));
+            grid_Mid_LayerArray[_column][_row].GetComponent<SpriteRenderer>().DOFade(1,.5f).SetDelay(0.05f * ((column-_column) + (row-_row)));
         }
         else
         {
@@ -364,7 +364,7 @@ public class GridManager : MonoBehaviour
             }
             
             //bonus score
-            int _resultRowCol = (_rowResult / 8) + (_columnResult / 8);
+            int _resultRowCol = (_rowResult / column) + (_columnResult / row);
 
             _scoreGain += CalculateBonusScore(_resultRowCol);
             
@@ -583,8 +583,8 @@ public class GridManager : MonoBehaviour
         {
             for (int j = 0; j < row; j++)
             {
-                grid_Mid_LayerArray[i][j].GetComponent<SpriteRenderer>().DOFade(1,.5f).SetDelay(0.05f * ((8-i) + (8-j)));
-                grid_Lowest_LayerArray[i][j].GetComponent<SpriteRenderer>().DOFade(1f,.5f).SetDelay(0.05f * ((8-i) + (8-j)));
+                grid_Mid_LayerArray[i][j].GetComponent<SpriteRenderer>().DOFade(1,.5f).SetDelay(0.05f * ((column-i) + (row-j)));
+                grid_Lowest_LayerArray[i][j].GetComponent<SpriteRenderer>().DOFade(1f,.5f).SetDelay(0.05f * ((column-i) + (row-j)));
    
             }  
         }
@@ -706,10 +706,10 @@ public class GridManager : MonoBehaviour
                 {
                     int _currentBlankValue = 0;
                     //Create a temp
-                    int[][] _tempGrid = new int[8][];
+                    int[][] _tempGrid = new int[column][];
                     for (int k = 0; k < column; k++)
                     {
-                        _tempGrid[k] = new int[8];
+                        _tempGrid[k] = new int[row];
                         for (int l = 0; l < column; l++)
                         {
                             _tempGrid[k][l] = GetGridValue(k, l);
