@@ -64,17 +64,17 @@ public class SpawnManager : MonoBehaviour
     }
     public void ConfigRule()
     {
-        string blockrule = PlayerPrefs.GetString(ConstantKey.LOOP_CONFIG, string.Empty); ;
+        string looprule = PlayerPrefs.GetString(ConstantKey.LOOP_CONFIG, string.Empty); ;
         if (!string.IsNullOrEmpty(loop_StaticConfigString))
         {
-            blockrule = loop_StaticConfigString;
+            looprule = loop_StaticConfigString;
         }
-        if (string.IsNullOrEmpty(blockrule))
+        if (string.IsNullOrEmpty(looprule))
         {
-            blockrule = Resources.Load<TextAsset>("Configs/LoopConfig").ToString();
+            looprule = Resources.Load<TextAsset>("Configs/LoopConfig").ToString();
            
         }
-        var N = SimpleJSON.JSON.Parse(blockrule);
+        var N = SimpleJSON.JSON.Parse(looprule);
         for (int i = 0; i < N["BlockGroup"].Count; i++)
         {
             Group_Config groupConfig = new Group_Config();
@@ -121,7 +121,7 @@ public class SpawnManager : MonoBehaviour
         }
 
         //Config Loop
-        string loopconfig = blockrule;
+        string loopconfig = looprule;
         if (!string.IsNullOrEmpty(loop_StaticConfigString))
         {
             loopconfig = loop_StaticConfigString;
