@@ -258,32 +258,32 @@ public class GridManager : MonoBehaviour
     public List<int[]> CheckGridColumn(int[][] _grid)
     {
         List<int[]> _clearedCells = new List<int[]>();
-        List<int[]> _singleRow = new List<int[]>();
+        List<int[]> _singleColumn = new List<int[]>();
 
         for (int _column = 0; _column < column; _column++)
         {
-            bool _gotASingleRow = true;
+            bool _gotASingleColumn = true;
 
             for (int _row = 0; _row < row; _row++)
             {
                 if (_grid[_column][_row] == 0)
                 {
-                    _gotASingleRow = false;
+                    _gotASingleColumn = false;
                     break;
                 }
 
-                _singleRow.Add(new int[2] {_column, _row});
+                _singleColumn.Add(new int[2] {_column, _row});
             }
 
-            if (_gotASingleRow)
+            if (_gotASingleColumn)
             {
-                foreach (int[] _index in _singleRow)
+                foreach (int[] _index in _singleColumn)
                 {
                     _clearedCells.Add(_index);
                 }
             }
 
-            _singleRow.Clear();
+            _singleColumn.Clear();
         }
         return _clearedCells;
     }
