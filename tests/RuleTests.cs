@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules the jobs rest on: full lines, the spawn rules, where a block fits, the bonus, the saved dock.
+// The rules that play rests on: full lines, the spawn rules, where a block fits, the bonus, the saved dock.
 public class RuleTests
 {
     static int[][] Filled(IEnumerable<(int x, int y)> _cells)
